@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading;
 using System.IO.Ports;
 using Thorlabs.Device.Shared;
-using Thorlabs.Device.Shared.Device;
 using Thorlabs.Device.Shared.Common;
 using System.Diagnostics;
 using System.Text;

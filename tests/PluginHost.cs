@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using CommonServiceLocator;
+using Prism.Events;
+using Thorlabs.Device.Plugin.Event;
+using Thorlabs.Device.Plugin.Model;
+using Thorlabs.Device.Plugin.Services;
+using Thorlabs.Device.Shared.Common;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Thorlabs.Device.Plugin.Tests
+{
+    /// <summary>
+    /// The host's part: one EventAggregator in the ServiceLocator, then one start class.
+    /// </summary>
+    internal static class PluginHost
+    {
+        public static readonly EventAggregator Events = new EventAggregator();
+
+        public static readonly PluginService Plugin;
+
+        static PluginHost()
+        {
+            ServiceLocator.SetLocatorProvider(() => new Locator());
+            Plugin = new PluginService();
+        }
+
+        /// <summary>
+        /// Publishes ConnectDeviceEvent as the host does and returns the model it leaves.
+        /// </summary>
+        public static SPDC810Model Connect(string productName, string portName)
+        {
+            Events.GetEvent<ConnectDeviceEvent>().Publish(new DeviceDetail { ProductName = productName, PortName = portName });
+            return Plugin.Model;
+        }
+
+        private class Locator : ServiceLocatorImplBase
+        {
+            protected override object DoGetInstance(Type serviceType, string key)
+            {
+                return Events;
+            }
+
+            protected override IEnumerable<object> DoGetAllInstances(Type serviceType)
+            {
+                return new object[] { Events };
+            }
+        }
+    }
+}
