@@ -17,6 +17,13 @@ namespace Thorlabs.Device.Plugin.Tests
     /// </summary>
     internal static class PluginHost
     {
+        /// <summary>
+        /// The stand-in units that the test command starts.
+        /// </summary>
+        public const string Spdc810Port = "/dev/ttyUSB0";
+        public const string Spdc810NPort = "/dev/ttyUSB1";
+        public const string FaultPort = "/dev/ttyUSB2";
+
         public static readonly EventAggregator Events = new EventAggregator();
 
         public static readonly PluginService Plugin;
