@@ -1,8 +1,13 @@
 #!/usr/bin/env bash
-# Builds the plug-in with its stand-ins, starts stand-in units on serial device nodes and runs the
-# tests against them, with the stand-in serial library preloaded: bash project.sh test
+# Builds the plug-in with its stand-ins, starts stand-in units on serial device nodes, and runs
+# with the stand-in serial library preloaded either the tests against them (bash project.sh test)
+# or the console host (bash project.sh start).
 set -eu
 cd "$(dirname "$0")"
+case "${1:-}" in
+    test|start) ;;
+    *) echo "usage: bash project.sh test|start" >&2; exit 2 ;;
+esac
 
 if ! command -v mono >/dev/null || ! command -v socat >/dev/null; then
     apt-get update
@@ -45,8 +50,9 @@ case "${1:-}" in
         start_unit /dev/ttyUSB2 SPDC810 67890 --fault supp
         LD_PRELOAD="$PWD/build/serialpreload.so" dotnet test Thorlabs.Device.Plugin.slnx --no-build
         ;;
-    *)
-        echo "usage: bash project.sh test" >&2
-        exit 2
+    start)
+        start_unit /dev/ttyUSB0 SPDC810 12345
+        start_unit /dev/ttyUSB1 SPDC810N 54321
+        LD_PRELOAD="$PWD/build/serialpreload.so" mono example/bin/Debug/net48/ExampleHost.exe
         ;;
 esac

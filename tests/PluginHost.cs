@@ -1,8 +1,7 @@
-using System;
-using System.Collections.Generic;
 using CommonServiceLocator;
 using Prism.Events;
 using Thorlabs.Device.Plugin.Event;
+using Thorlabs.Device.Plugin.Example;
 using Thorlabs.Device.Plugin.Model;
 using Thorlabs.Device.Plugin.Services;
 using Thorlabs.Device.Shared.Common;
@@ -30,7 +29,8 @@ namespace Thorlabs.Device.Plugin.Tests
 
         static PluginHost()
         {
-            ServiceLocator.SetLocatorProvider(() => new Locator());
+            var locator = new HostServiceLocator(Events);
+            ServiceLocator.SetLocatorProvider(() => locator);
             Plugin = new PluginService();
         }
 
@@ -41,19 +41,6 @@ namespace Thorlabs.Device.Plugin.Tests
         {
             Events.GetEvent<ConnectDeviceEvent>().Publish(new DeviceDetail { ProductName = productName, PortName = portName });
             return Plugin.Model;
-        }
-
-        private class Locator : ServiceLocatorImplBase
-        {
-            protected override object DoGetInstance(Type serviceType, string key)
-            {
-                return Events;
-            }
-
-            protected override IEnumerable<object> DoGetAllInstances(Type serviceType)
-            {
-                return new object[] { Events };
-            }
         }
     }
 }
