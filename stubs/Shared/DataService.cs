@@ -34,7 +34,6 @@ namespace Thorlabs.Device.Shared.DeviceDataService
 
         protected void StartQueueThread()
         {
-            StopQueueThread();
             var commands = new BlockingCollection<Task<int>>();
             queueThread = new Thread(() =>
             {
