@@ -2,7 +2,6 @@
 // more, and takes typed commands (see README.md).
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
