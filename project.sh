@@ -28,7 +28,7 @@ stop_units()
 }
 trap stop_units EXIT
 
-# start_unit <device node> <product> <serial> [--fault <status word>]
+# start_unit <device node> <product> <serial> [--fault <word>]... [--slow <ms>]
 start_unit()
 {
     local log="build/${1##*/}.log"
@@ -47,7 +47,9 @@ case "${1:-}" in
     test)
         start_unit /dev/ttyUSB0 SPDC810 12345
         start_unit /dev/ttyUSB1 SPDC810N 54321
-        start_unit /dev/ttyUSB2 SPDC810 67890 --fault supp
+        start_unit /dev/ttyUSB2 SPDC810 67890 --fault supp --fault level
+        start_unit /dev/ttyUSB3 SPDC810 24680 --slow 35
+        start_unit /dev/ttyUSB4 SPDC810N 97531 --fault ldstat --fault ontime
         LD_PRELOAD="$PWD/build/serialpreload.so" dotnet test Thorlabs.Device.Plugin.slnx --no-build
         ;;
     start)

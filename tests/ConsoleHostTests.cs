@@ -27,7 +27,7 @@ namespace Thorlabs.Device.Plugin.Tests
             }
 
             Assert.Contains("1: ", output);
-            Assert.Contains("3 units", output);
+            Assert.Contains("5 units", output);
             Assert.Contains("connected: ", output);
             Assert.Contains("error: unknown command or wrong number of values: FooBar", output);
             Assert.Contains("error: Input string was not in a correct format.", output);

@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using CommonServiceLocator;
 using Prism.Events;
 using Thorlabs.Device.Plugin.Event;
@@ -22,6 +24,8 @@ namespace Thorlabs.Device.Plugin.Tests
         public const string Spdc810Port = "/dev/ttyUSB0";
         public const string Spdc810NPort = "/dev/ttyUSB1";
         public const string FaultPort = "/dev/ttyUSB2";
+        public const string SlowPort = "/dev/ttyUSB3";
+        public const string NoValuePort = "/dev/ttyUSB4";
 
         public static readonly EventAggregator Events = new EventAggregator();
 
@@ -32,6 +36,23 @@ namespace Thorlabs.Device.Plugin.Tests
             var locator = new HostServiceLocator(Events);
             ServiceLocator.SetLocatorProvider(() => locator);
             Plugin = new PluginService();
+        }
+
+        /// <summary>
+        /// Runs the steps with every thread's culture one that writes a decimal comma, as on such a
+        /// machine, and returns their model.
+        /// </summary>
+        public static SPDC810Model UnderCommaCulture(Func<SPDC810Model> steps)
+        {
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                return steps();
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
         }
 
         /// <summary>

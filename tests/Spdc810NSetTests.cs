@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 namespace Thorlabs.Device.Plugin.Tests
@@ -73,6 +74,36 @@ namespace Thorlabs.Device.Plugin.Tests
             model.SetDisplayMode("ON");
             model.GetDisplayMode();
             Assert.Equal("ON", model.DisplayMode);
+
+            dataService.TryCloseDevice();
+            Assert.Throws<Exception>(() => model.TurnLaserOn());
+        }
+
+        [Fact]
+        public void NumbersKeepTheirDecimalPointUnderACommaCulture()
+        {
+            var model = PluginHost.UnderCommaCulture(() =>
+            {
+                var connected = PluginHost.Connect("SPDC810N", PluginHost.Spdc810NPort);
+                connected.PumpPower = 7.25;
+                connected.CrystalTempSet = 37.25;
+                connected.UpdateStatus();
+                return connected;
+            });
+
+            Assert.Equal(7.25, model.ReportedPower);
+            Assert.Equal(37.25, model.TempCrystal);
+        }
+
+        [Fact]
+        public void UnitThatAnswersWithoutAValueShowsTheLaserOffAndNoOnTime()
+        {
+            var model = PluginHost.Connect("SPDC810N", PluginHost.NoValuePort);
+
+            model.GetUpTime();
+
+            Assert.False(model.LaserStatus);
+            Assert.Equal("N/A", model.LaserUP);
         }
 
         [Fact]

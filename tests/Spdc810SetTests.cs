@@ -16,14 +16,16 @@ namespace Thorlabs.Device.Plugin.Tests
             dataService.TryCloseDevice();
             string result = null;
 
-            Assert.Equal(3, dataService.List(ref result));
+            Assert.Equal(5, dataService.List(ref result));
 
-            Assert.Equal(10 * 1024, result.Length);
-            var entries = result.TrimEnd('\0');
-            Assert.EndsWith(",", entries);
+            Assert.EndsWith(",", result);
             Assert.Equal(
-                new[] { "54321&SPDC810N&Thorlabs&/dev/ttyUSB1", "SN12345&SPDC810&Thorlabs&/dev/ttyUSB0", "SN67890&SPDC810&Thorlabs&/dev/ttyUSB2" },
-                entries.TrimEnd(',').Split(',').OrderBy(entry => entry, StringComparer.Ordinal));
+                new[]
+                {
+                    "54321&SPDC810N&Thorlabs&/dev/ttyUSB1", "97531&SPDC810N&Thorlabs&/dev/ttyUSB4", "SN12345&SPDC810&Thorlabs&/dev/ttyUSB0",
+                    "SN24680&SPDC810&Thorlabs&/dev/ttyUSB3", "SN67890&SPDC810&Thorlabs&/dev/ttyUSB2",
+                },
+                result.TrimEnd(',').Split(',').OrderBy(entry => entry, StringComparer.Ordinal));
         }
 
         [Fact]
@@ -67,14 +69,46 @@ namespace Thorlabs.Device.Plugin.Tests
         }
 
         [Fact]
-        public void StatusWordInFaultShowsAsError()
+        public void NumbersKeepTheirDecimalPointUnderACommaCulture()
+        {
+            var model = PluginHost.UnderCommaCulture(() =>
+            {
+                PluginHost.Connect("SPDC810", PluginHost.Spdc810Port).PumpPower = 12.25;
+                var connected = PluginHost.Connect("SPDC810", PluginHost.Spdc810Port);
+                connected.TurnLaserOn();
+                connected.UpdateStatus();
+                connected.TurnLaserOff();
+                return connected;
+            });
+
+            Assert.Equal(12.25, model.PumpPower);
+            Assert.Equal(122.5, model.Current);
+        }
+
+        [Fact]
+        public void UnitThatAnswersLateIsConnectedAndReadInFull()
+        {
+            var model = PluginHost.Connect("SPDC810", PluginHost.SlowPort);
+
+            model.UpdateStatus();
+
+            Assert.Equal(10, model.PumpPower);
+            Assert.Equal(25, model.TempDiode);
+            Assert.Equal(35, model.TempCrystal);
+            Assert.False(model.HaveError);
+        }
+
+        [Fact]
+        public void UnitWithAStatusFaultAndNoSavedLevelIsInitialisedAndShowsTheError()
         {
             var model = PluginHost.Connect("SPDC810", PluginHost.FaultPort);
 
             model.UpdateStatus();
+            model.GetStatusChannel();
 
             Assert.True(model.HaveError);
             Assert.Equal("Supply Voltage Error", model.DeviceStatusStr);
+            Assert.Equal("ON", model.ChannelStatus);
         }
 
         [Fact]

@@ -86,16 +86,16 @@ namespace Thorlabs.Device.Plugin.EventHandler
 
             // FileMode.Create truncates an existing file before serialization, so a failed
             // Serialize leaves it empty or partly written.
-            using (FileStream stream = new FileStream(dialog.FileName, FileMode.Create))
+            try
             {
-                try
+                using (FileStream stream = new FileStream(dialog.FileName, FileMode.Create))
                 {
                     serializer.Serialize(stream, profile);
                 }
-                catch (Exception)
-                {                   
-                    return 1;
-                }               
+            }
+            catch (Exception)
+            {
+                return 1;
             }
             // The chosen folder is remembered only after a successful save or load.
             currentDirectory = dialog.FileName.Substring(0, dialog.FileName.LastIndexOf('\\'));
@@ -139,18 +139,17 @@ namespace Thorlabs.Device.Plugin.EventHandler
                 return -1;
             }
 
-            // Exceptions from opening the file are outside the try and reach the caller.
-            using (FileStream stream = new FileStream(dialog.FileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+            try
             {
-                try
+                using (FileStream stream = new FileStream(dialog.FileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     profile = (DeviceProfileModel)serializer.Deserialize(stream);
                 }
-                catch (Exception)
-                {
-                    profile = null;
-                    return 1;
-                }             
+            }
+            catch (Exception)
+            {
+                profile = null;
+                return 1;
             }
 
             currentDirectory = dialog.FileName.Substring(0, dialog.FileName.LastIndexOf('\\'));
@@ -184,8 +183,8 @@ namespace Thorlabs.Device.Plugin.EventHandler
             return currentDirectory;
         }
         /// <summary>
-        /// True only when some ACL rule allows write and none denies it. Rules for every identity
-        /// count, not just the current user's.
+        /// True only when some ACL rule of the current user or one of the user's groups allows
+        /// write and none of theirs denies it.
         /// </summary>
         private bool HasWritePrivilege(string dirpath)
         {
@@ -202,7 +201,9 @@ namespace Thorlabs.Device.Plugin.EventHandler
             {
                 return false;
             }
-            var acRules = dirAC.GetAccessRules(true, true, typeof(SecurityIdentifier)).Cast<FileSystemAccessRule>();
+            WindowsIdentity identity = WindowsIdentity.GetCurrent();
+            var acRules = dirAC.GetAccessRules(true, true, typeof(SecurityIdentifier)).Cast<FileSystemAccessRule>()
+                .Where(rule => rule.IdentityReference.Equals(identity.User) || identity.Groups.Contains(rule.IdentityReference));
             // A rule counts only if it includes every bit of FileSystemRights.Write.
             var writeacRules = acRules.Where(rule => ((int)FileSystemRights.Write & (int)rule.FileSystemRights) == (int)FileSystemRights.Write);
 

@@ -5,6 +5,7 @@ using System.IO.Ports;
 using Thorlabs.Device.Shared;
 using Thorlabs.Device.Shared.Common;
 using System.Diagnostics;
+using System.Globalization;
 using System.Text;
 
 namespace Thorlabs.Device.Plugin.Model
@@ -39,14 +40,14 @@ namespace Thorlabs.Device.Plugin.Model
             catch (Exception)
             {
                 Log.WriteLog("ResponseStringToNumber Exception: " + data?.ToString());
-                Log.WriteLog(data[1]);
+                Log.WriteLog(data != null && data.Length > 1 ? data[1] : "");
                 return errCode;
             }
 
             string[] temp = data[1].Split(new string[] { split }, StringSplitOptions.None);
             try
             {
-                value = Convert.ToDouble(temp[0]);
+                value = Convert.ToDouble(temp[0], CultureInfo.InvariantCulture);
             }
             catch (FormatException ex)
             {
@@ -81,14 +82,14 @@ namespace Thorlabs.Device.Plugin.Model
 
             Stopwatch sw = new Stopwatch();
             sw.Start();
-            // Each pass replaces data with only what ReadExisting returned on that pass, so a
-            // reply split across reads keeps only its last part.
+            // Each pass adds what ReadExisting returned to what came before, so a reply split
+            // across reads is kept whole.
             while (temp != "CMD> ")
             {
                 try
                 {
                     if (comPort.IsOpen)
-                        respond = comPort.ReadExisting();
+                        respond += comPort.ReadExisting();
                 }
                 catch (FormatException e)
                 {
@@ -277,7 +278,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     ch1Power = data[1];
                 }
-                catch (FormatException e)
+                catch (IndexOutOfRangeException e)
                 {
                     Log.WriteLog("SPDC810GetStartupPumpPower " + e.Message);
                 }
@@ -417,7 +418,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException e)
+                catch (IndexOutOfRangeException e)
                 {
                     Log.WriteLog("SPDC810GetStatusTemperature " + e.Message);
                 }
@@ -436,7 +437,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException e)
+                catch (IndexOutOfRangeException e)
                 {
                     Log.WriteLog("SPDC810GetStatusSupply " + e.Message);
                 }
@@ -454,7 +455,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException e)
+                catch (IndexOutOfRangeException e)
                 {
                     Log.WriteLog("SPDC810GetStatusLaser " + e.Message);
                 }
@@ -472,7 +473,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException e)
+                catch (IndexOutOfRangeException e)
                 {
                     Log.WriteLog("SPDC810GetStatusChannel" + e.Message);
                 }
@@ -490,7 +491,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException e)
+                catch (IndexOutOfRangeException e)
                 {
                     Log.WriteLog("SPDC810GetStatusClip " + e.Message);
                 }
@@ -545,9 +546,8 @@ namespace Thorlabs.Device.Plugin.Model
         public static int SPDC810SetPumpPower(int channel, double power)
         {
             string[] data = new string[] { "" };
-            // power is formatted with the current culture, so the decimal separator follows the
-            // system settings.
-            string szCommand = string.Format("ch {0} pow {1}\r\n", channel, power);
+            // power is formatted with a decimal point, whatever the system settings.
+            string szCommand = string.Format(CultureInfo.InvariantCulture, "ch {0} pow {1}\r\n", channel, power);
             return WriteWithResponse(szCommand, ref data);
         }
 
@@ -562,7 +562,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException e)
+                catch (IndexOutOfRangeException e)
                 {
                     Log.WriteLog("SPDC810GetError " + e.Message);
                 }
@@ -582,7 +582,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException e)
+                catch (IndexOutOfRangeException e)
                 {
                     Log.WriteLog("SPDC810GetFirmwareVersion " + e.Message);
                 }
@@ -591,6 +591,25 @@ namespace Thorlabs.Device.Plugin.Model
         }
 
         private static readonly SerialPort comPort = new SerialPort();
+
+        /// <summary>
+        /// Reads the reply to an identify query until it ends in the prompt, or in a line end
+        /// after a name with "SPDC", or timeout ms pass.
+        /// </summary>
+        internal static string ReadIdentifyReply(SerialPort port, int timeout)
+        {
+            string reply = "";
+            Stopwatch sw = Stopwatch.StartNew();
+            while (port.IsOpen && !reply.EndsWith("CMD> ") && !(reply.Contains("SPDC") && reply.EndsWith("\n")) && sw.ElapsedMilliseconds < timeout)
+            {
+                Thread.Sleep(10);
+                if (port.BytesToRead > 0)
+                {
+                    reply += port.ReadExisting();
+                }
+            }
+            return reply;
+        }
 
         /// <summary>
         /// iBEAM-SMART open
@@ -629,12 +648,8 @@ namespace Thorlabs.Device.Plugin.Model
                 }
             }
 
-            // Only 10 ms are waited, so a slow reply is missed and the unit rejected.
-            Thread.Sleep(10);
-            if (comPort.IsOpen)
-            {
-                temp = comPort.ReadExisting();
-            }
+            // Waits for the whole reply for up to 5000 ms, as WriteWithResponse does.
+            temp = ReadIdentifyReply(comPort, 5000);
 
             if (temp.Contains("iBEAM-SMART") || temp.Contains("SPDC"))
             {
@@ -722,11 +737,7 @@ namespace Thorlabs.Device.Plugin.Model
                         }
                     }
 
-                    Thread.Sleep(10);
-                    if (comPort.IsOpen)
-                    {
-                        temp = comPort.ReadExisting();
-                    }
+                    temp = ReadIdentifyReply(comPort, comPort.ReadTimeout);
 
                     if (temp.Contains("iBEAM-SMART"))
                     {
@@ -816,7 +827,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException e)
+                catch (IndexOutOfRangeException e)
                 {
                     Log.WriteLog("SPDC810GetSerialNumber " + e.Message);
                 }
@@ -840,7 +851,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException e)
+                catch (IndexOutOfRangeException e)
                 {
                     Log.WriteLog("SPDC810GetID " + e.Message);
                 }

@@ -63,9 +63,9 @@ namespace Thorlabs.Device.Plugin.Model
             int len = 1024 * 10;
             var ptr = new byte[len];
             int ret = SPDC810CommandProvider.SPDC810List(ptr);
-            // The result is written only on a positive return. Otherwise the caller's string is
-            // left as it was.
-            if (ret > 0) result = Encoding.UTF8.GetString(ptr, 0, len);
+            // The result, without the unused end of the buffer, is written only on a positive
+            // return. Otherwise the caller's string is left as it was.
+            if (ret > 0) result = Encoding.UTF8.GetString(ptr, 0, len).TrimEnd('\0');
             return ret;
         }
 
@@ -294,6 +294,10 @@ namespace Thorlabs.Device.Plugin.Model
             if ((ThorlabsProduct.ProductName == "SPDC810N") || (ThorlabsProduct.ProductName == "SPDC1550N"))
             {
                 result = Invoke(() => SPDC810NCommandProvider.SPDC810TurnLaserOn());
+                if (result != 0)
+                {
+                    throw new Exception("TurnLaserOn Failed");
+                }
             }
             else
             {

@@ -2,6 +2,7 @@ namespace Thorlabs.Device.Plugin.Model
 {
     using Prism.Mvvm;
     using System;
+    using System.Globalization;
     using Thorlabs.Device.Plugin.Services;
     using Thorlabs.Device.Shared;
 
@@ -498,20 +499,18 @@ namespace Thorlabs.Device.Plugin.Model
         public void GetSavedPumpPower()
         {
             // Expects a reply such as "CH1, PWR:12.5 mW"; the text between the prefix and " mW"
-            // becomes 12.5.
+            // becomes 12.5, read with a decimal point whatever the culture.
             string strSavePower = "";
             _dataService.GetSavedPumpPower(ref strSavePower);
             string[] data = strSavePower.Split(new string[] { " mW" }, StringSplitOptions.None);
-            // If the prefix is missing, data has one element and data[1] throws
-            // IndexOutOfRangeException, which the catch below does not handle.
             data = data[0].Split(new string[] { "CH1, PWR:" }, StringSplitOptions.None);
             try
             {
-                PumpPower = Convert.ToDouble(data[1]);
+                PumpPower = Convert.ToDouble(data[1], CultureInfo.InvariantCulture);
             }
-            catch (FormatException ex)
+            catch (Exception ex) when (ex is FormatException || ex is IndexOutOfRangeException)
             {
-                // On a badly formed number PumpPower keeps its previous value.
+                // On a badly formed number or a missing prefix PumpPower keeps its previous value.
                 Console.WriteLine(ex.Message);
             }
         }

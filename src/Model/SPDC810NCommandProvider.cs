@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO.Ports;
 using Thorlabs.Device.Shared;
 using Thorlabs.Device.Shared.Common;
@@ -51,9 +52,7 @@ namespace Thorlabs.Device.Plugin.Model
 
             try
             {
-                // Uses the current culture, so a reply with a decimal point may parse differently
-                // on a machine that uses a comma as the decimal separator.
-                value = Convert.ToDouble(data[0]);
+                value = Convert.ToDouble(data[0], CultureInfo.InvariantCulture);
             }
             catch (FormatException p)
             {
@@ -133,8 +132,8 @@ namespace Thorlabs.Device.Plugin.Model
 
         /// <summary>
         /// Reads four limit fields from one reply, split on spaces. Tokens 1 to 4 must carry the
-        /// WARN:, SOFT:, CLIP: and POTI: prefixes in that order. Any token without its prefix gives
-        /// -1.
+        /// WARN:, SOFT:, CLIP: and POTI: prefixes in that order. A missing token, or any token
+        /// without its prefix, gives -1.
         /// </summary>
         private static int SPDC810ShowLimit(ref string warn, ref string soft, ref string clip, ref string poti)
         {
@@ -152,6 +151,8 @@ namespace Thorlabs.Device.Plugin.Model
             // because result starts as a one-element array.
             if ((err == 0) & (result[0] != ""))
             {
+                if (result.Length < 5)
+                    return -1;
                 if (result[1].Contains(rmWARN))
                 {
                     var tempWarn = result[1].Split(new string[] { rmWARN }, StringSplitOptions.None);
@@ -188,7 +189,7 @@ namespace Thorlabs.Device.Plugin.Model
         }
         /// <summary>
         /// Returns the token after "ontime". Success requires that the first token contains
-        /// "ontime".
+        /// "ontime" and that a second token follows.
         /// </summary>
         private static int SPDC810ShowTimer(ref string laserUP)
         {
@@ -201,7 +202,7 @@ namespace Thorlabs.Device.Plugin.Model
             int err = WriteWithResponse(cmd, ref result, 100);
             if ((err == 0) & (result[0] != ""))
             {
-                if (result[0].Contains(rmLaserUP))
+                if (result[0].Contains(rmLaserUP) && result.Length > 1)
                 {
                     laserUP = result[1];
                 }
@@ -382,7 +383,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException p)
+                catch (IndexOutOfRangeException p)
                 {
                     Log.WriteLog("SPDC810GetStatusSupply " + p.Message + "");
                 }
@@ -400,7 +401,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException p)
+                catch (IndexOutOfRangeException p)
                 {
                     Log.WriteLog("SPDC810GetStatusLaser " + p.Message + "");
                 }
@@ -418,7 +419,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException p)
+                catch (IndexOutOfRangeException p)
                 {
                     Log.WriteLog("SPDC810GetStatusChannel" + p.Message + "");
                 }
@@ -455,7 +456,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException p)
+                catch (IndexOutOfRangeException p)
                 {
                     Log.WriteLog("SPDC810GetStatusDisplay " + p.Message + "");
                 }
@@ -512,16 +513,16 @@ namespace Thorlabs.Device.Plugin.Model
         public static int SPDC810SetPumpPower(double power)
         {
             string[] data = new string[] { "" };
-            // The double is formatted with the current culture. For example, 2.5 becomes "sloc
-            // 2.5" or "sloc 2,5" depending on the machine.
-            string cmd = "sloc " + power + "\r\n";
+            // The double is formatted with a decimal point, for example "sloc 2.5", whatever the
+            // machine's culture.
+            string cmd = "sloc " + power.ToString(CultureInfo.InvariantCulture) + "\r\n";
             int err = WriteWithResponse(cmd, ref data, 100);
             return err;
         }
         public static int SPDC810SetCrystalTemp(double temperature)
         {
             string[] data = new string[] { "" };
-            string cmd = "scot " + temperature + "\r\n";
+            string cmd = "scot " + temperature.ToString(CultureInfo.InvariantCulture) + "\r\n";
             int err = WriteWithResponse(cmd, ref data, 100);
             return err;
         }
@@ -536,7 +537,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException p)
+                catch (IndexOutOfRangeException p)
                 {
                     Log.WriteLog("SPDC810GetError " + p.Message + "");
                 }
@@ -545,7 +546,7 @@ namespace Thorlabs.Device.Plugin.Model
         }
         /// <summary>
         /// Takes the fifth comma-separated field of the second space-separated token of the idn?
-        /// reply. The placeholder is " ", not "", so the empty check only applies to a real reply.
+        /// reply. A reply with too few tokens or fields is only logged.
         /// </summary>
         public static int SPDC810GetFirmwareVersion(ref string value)
         {
@@ -557,12 +558,10 @@ namespace Thorlabs.Device.Plugin.Model
                 try
                 {
                     value = data[1];
-                    // Too few tokens or fields throw IndexOutOfRangeException, which is not a
-                    // FormatException, so it reaches the caller.
                     string[] ctstrings = value.Split(new char[] { ',' });
                     value = ctstrings[4];
                 }
-                catch (FormatException p)
+                catch (IndexOutOfRangeException p)
                 {
                     Log.WriteLog("SPDC810GetFirmwareVersion " + p.Message + "");
                 }
@@ -639,11 +638,7 @@ namespace Thorlabs.Device.Plugin.Model
                     if (comPort.IsOpen)
                         comPort.WriteLine("idn?" + "\r\n");
 
-                    // Only 10 ms is allowed before ReadExisting, so a slower reply is missed and
-                    // the port is treated as having no device.
-                    System.Threading.Thread.Sleep(10);
-                    if (comPort.IsOpen)
-                        data = comPort.ReadExisting();
+                    data = SPDC810CommandProvider.ReadIdentifyReply(comPort, comPort.ReadTimeout);
                     if (data.Contains("iBEAM-SMART"))
                     {
                         // Drops the last 7 characters and splits on "-SMART-". t[1] must exist.
@@ -657,7 +652,7 @@ namespace Thorlabs.Device.Plugin.Model
                     {
                         string[] t = data.Split(seps, StringSplitOptions.RemoveEmptyEntries);
                         device_num++;
-                        all_device = all_device + string.Format("SN{0},SPDC810N&Thorlabs&{1}", t[2], port);
+                        all_device = all_device + string.Format("SN{0},SPDC810N&Thorlabs&{1},", t[2], port);
                         var temp = System.Text.Encoding.Default.GetBytes(all_device);
                         // The last SPDC model found sets the global product name that is used when
                         // saving profiles.
@@ -668,7 +663,7 @@ namespace Thorlabs.Device.Plugin.Model
                     {
                         string[] t = data.Split(seps, StringSplitOptions.RemoveEmptyEntries);
                         device_num++;
-                        all_device = all_device + string.Format("SN{0},SPDC1550N&Thorlabs&{1}", t[2], port);
+                        all_device = all_device + string.Format("SN{0},SPDC1550N&Thorlabs&{1},", t[2], port);
                         var temp = System.Text.Encoding.Default.GetBytes(all_device);
                         ThorlabsProduct.ProductName = "SPDC1550N";
                         System.Array.Copy(temp, b, temp.Length);
@@ -706,7 +701,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException p)
+                catch (IndexOutOfRangeException p)
                 {
                     Log.WriteLog("SPDC810GetSerialNumber " + p.Message + "");
                 }
@@ -724,7 +719,7 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (FormatException p)
+                catch (IndexOutOfRangeException p)
                 {
                     Log.WriteLog("SPDC810GetID " + p.Message + "");
                 }

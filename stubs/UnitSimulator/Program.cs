@@ -1,12 +1,18 @@
 // Stand-in for one photon-pair source unit, which is not attached here. It plays a unit of either
 // command set on standard input and output (socat links it to a pseudo-terminal as a serial
 // device node), answering what the plug-in sends as ../shared/device-protocol.md describes:
-//   mono UnitSimulator.exe <SPDC810|SPDC810N|SPDC1550N> <serial> [--fault clip|supp|temp]
-// --fault makes that status word of the SPDC810 set report a fault.
+//   mono UnitSimulator.exe <SPDC810|SPDC810N|SPDC1550N> <serial> [--fault <word>]... [--slow <ms>]
+// --fault clip|supp|temp makes that status word of the SPDC810 set report a fault, and --fault level
+// leaves out its saved power level; in the SPDC810N set, the command named is answered with no
+// value. --slow makes the unit write each reply's lines ms late, and the SPDC810 set's prompt ms
+// after them; an empty line is answered at once.
 using System;
 using System.Diagnostics;
 using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Text;
+using System.Threading;
 
 namespace UnitSimulator
 {
@@ -20,7 +26,7 @@ namespace UnitSimulator
 
         private readonly string _product;
         private readonly string _serial;
-        private readonly string _fault;
+        private readonly string[] _faults;
         private readonly bool _nSet;
         private readonly Stopwatch _powerUp = Stopwatch.StartNew();
         private readonly Stopwatch _laserUp = new Stopwatch();
@@ -29,11 +35,11 @@ namespace UnitSimulator
         private double _crystalTempSet = 35;
         private bool _displayOn = true;
 
-        public Unit(string product, string serial, string fault)
+        public Unit(string product, string serial, string[] faults)
         {
             _product = product;
             _serial = serial;
-            _fault = fault;
+            _faults = faults;
             _nSet = product == "SPDC810N" || product == "SPDC1550N";
         }
 
@@ -81,11 +87,11 @@ namespace UnitSimulator
                 case "sh pow":
                     return new[] { "PIC  = " + Number(OutputPower * 1000) + " uW" };
                 case "sta clip":
-                    return new[] { _fault == "clip" ? "FAIL" : "PASS" };
+                    return new[] { Fault("clip") ? "FAIL" : "PASS" };
                 case "sta supp":
-                    return new[] { _fault == "supp" ? "FAIL" : "GOOD" };
+                    return new[] { Fault("supp") ? "FAIL" : "GOOD" };
                 case "sta temp":
-                    return new[] { _fault == "temp" ? "FAIL" : "PASS" };
+                    return new[] { Fault("temp") ? "FAIL" : "PASS" };
                 case "sta la":
                     return new[] { OnOff(_laserUp.IsRunning) };
                 case "sta ch 1":
@@ -95,7 +101,7 @@ namespace UnitSimulator
                 case "sh tim":
                     return new[] { "PowerUP: " + Seconds(_powerUp), "LaserUP: " + Seconds(_laserUp) };
                 case "sh level power":
-                    return new[] { "CH1, PWR:" + Number(_pumpPower[1]) + " mW" };
+                    return Fault("level") ? new string[0] : new[] { "CH1, PWR:" + Number(_pumpPower[1]) + " mW" };
                 case "serial":
                     return new[] { _serial };
                 case "ver":
@@ -126,6 +132,10 @@ namespace UnitSimulator
 
         private string NReply(string command, string[] words)
         {
+            if (Fault(words[0]))
+            {
+                return words[0];
+            }
             switch (words[0])
             {
                 case "idn?":
@@ -168,6 +178,11 @@ namespace UnitSimulator
             return command.Trim();
         }
 
+        private bool Fault(string word)
+        {
+            return Array.IndexOf(_faults, word) >= 0;
+        }
+
         private static string Number(double value)
         {
             return value.ToString(CultureInfo.InvariantCulture);
@@ -189,15 +204,35 @@ namespace UnitSimulator
             return (long)timer.Elapsed.TotalSeconds + "s";
         }
 
+        /// <summary>
+        /// Writes a reply's lines, then the SPDC810 set's prompt if it has one, each slow ms late.
+        /// </summary>
+        private static void Write(Stream output, string reply, int slow)
+        {
+            int prompt = reply.EndsWith("CMD> ") ? reply.Length - 5 : reply.Length;
+            foreach (var piece in new[] { reply.Substring(0, prompt), reply.Substring(prompt) })
+            {
+                if (piece.Length > 0)
+                {
+                    Thread.Sleep(slow);
+                    var bytes = Encoding.ASCII.GetBytes(piece);
+                    output.Write(bytes, 0, bytes.Length);
+                    output.Flush();
+                }
+            }
+        }
+
         public static int Main(string[] args)
         {
-            var unit = new Unit(args[0], args[1], args.Length > 3 && args[2] == "--fault" ? args[3] : null);
-            // The unit must answer its first command within 10 ms, so every reply path is
-            // compiled before it reports ready.
-            var warmUp = new Unit(args[0], args[1], null);
+            int slowAt = Array.IndexOf(args, "--slow");
+            int slow = slowAt > 0 ? int.Parse(args[slowAt + 1]) : 0;
+            var unit = new Unit(args[0], args[1], args.Where((arg, i) => i > 0 && args[i - 1] == "--fault").ToArray());
+            // The unit answers its first command as quickly as the later ones, so every reply path
+            // is compiled before it reports ready.
+            var warmUp = new Unit(args[0], args[1], new string[0]);
             foreach (var command in new[] { "", "idn?", "sh cur", "sh tim", "ch 1 pow 1", "en 1 ", "sloc 1", "ontime", "ldstat" })
             {
-                Encoding.ASCII.GetBytes(warmUp.Reply(command));
+                Write(Stream.Null, warmUp.Reply(command), 0);
             }
             var input = Console.OpenStandardInput();
             var output = Console.OpenStandardOutput();
@@ -209,9 +244,7 @@ namespace UnitSimulator
             {
                 if (character == '\r')
                 {
-                    var reply = Encoding.ASCII.GetBytes(unit.Reply(received.ToString()));
-                    output.Write(reply, 0, reply.Length);
-                    output.Flush();
+                    Write(output, unit.Reply(received.ToString()), received.Length > 0 ? slow : 0);
                     received.Clear();
                 }
                 else if (character != '\n')
