@@ -82,7 +82,7 @@ namespace Thorlabs.Device.Plugin.Example
                 case "list":
                     string result = "";
                     plugin.DataService.List(ref result);
-                    entries = result.TrimEnd('\0').Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                    entries = result.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     for (int i = 0; i < entries.Length; i++)
                     {
                         Console.WriteLine("{0}: {1}", i + 1, entries[i]);
