@@ -44,8 +44,8 @@ namespace Thorlabs.Device.Plugin.Model
             }
             catch (Exception)
             {
-                Log.WriteLog("ResponseStringToNumber Exception: " + data + "");
-                Log.WriteLog((data != null && data.Length > 1 ? data[1] : "") + "");
+                Log.WriteLog("ResponseStringToNumber Exception: " + data);
+                Log.WriteLog(data != null && data.Length > 1 ? data[1] : "");
 
                 return rslt;
             }
@@ -56,8 +56,8 @@ namespace Thorlabs.Device.Plugin.Model
             }
             catch (FormatException p)
             {
-                Log.WriteLog("String to Number " + response + data[0] + "");
-                Log.WriteLog(p.Message + "");
+                Log.WriteLog("String to Number " + response + data[0]);
+                Log.WriteLog(p.Message);
             }
             return rslt;
         }
@@ -385,7 +385,7 @@ namespace Thorlabs.Device.Plugin.Model
                 }
                 catch (IndexOutOfRangeException p)
                 {
-                    Log.WriteLog("SPDC810GetStatusSupply " + p.Message + "");
+                    Log.WriteLog("SPDC810GetStatusSupply " + p.Message);
                 }
             }
             return err;
@@ -403,7 +403,7 @@ namespace Thorlabs.Device.Plugin.Model
                 }
                 catch (IndexOutOfRangeException p)
                 {
-                    Log.WriteLog("SPDC810GetStatusLaser " + p.Message + "");
+                    Log.WriteLog("SPDC810GetStatusLaser " + p.Message);
                 }
             }
             return err;
@@ -421,7 +421,7 @@ namespace Thorlabs.Device.Plugin.Model
                 }
                 catch (IndexOutOfRangeException p)
                 {
-                    Log.WriteLog("SPDC810GetStatusChannel" + p.Message + "");
+                    Log.WriteLog("SPDC810GetStatusChannel" + p.Message);
                 }
             }
             return err;
@@ -440,7 +440,7 @@ namespace Thorlabs.Device.Plugin.Model
                 }
                 catch (FormatException p)
                 {
-                    Log.WriteLog("SPDC810GetStatus " + p.Message + "");
+                    Log.WriteLog("SPDC810GetStatus " + p.Message);
                 }
             }
             return err;
@@ -458,7 +458,7 @@ namespace Thorlabs.Device.Plugin.Model
                 }
                 catch (IndexOutOfRangeException p)
                 {
-                    Log.WriteLog("SPDC810GetStatusDisplay " + p.Message + "");
+                    Log.WriteLog("SPDC810GetStatusDisplay " + p.Message);
                 }
             }
             return err;
@@ -481,8 +481,7 @@ namespace Thorlabs.Device.Plugin.Model
         {
             string[] data = new string[] { "" };
             const string cmd = "le\r\n";
-            string nowTime = "";
-            Log.WriteLog("Laser ON  time: " + nowTime + "");
+            Log.WriteLog("Laser ON  time: ");
             int err = WriteWithResponse(cmd, ref data, 100);
             return err;
         }
@@ -490,8 +489,7 @@ namespace Thorlabs.Device.Plugin.Model
         {
             string[] data = new string[] { "" };
             const string cmd = "ld\r\n";
-            string nowTime = "";
-            Log.WriteLog("Laser OFF time: " + nowTime + "");
+            Log.WriteLog("Laser OFF time: ");
             int err = WriteWithResponse(cmd, ref data, 100);
             return err;
         }
@@ -539,7 +537,7 @@ namespace Thorlabs.Device.Plugin.Model
                 }
                 catch (IndexOutOfRangeException p)
                 {
-                    Log.WriteLog("SPDC810GetError " + p.Message + "");
+                    Log.WriteLog("SPDC810GetError " + p.Message);
                 }
             }
             return err;
@@ -563,7 +561,7 @@ namespace Thorlabs.Device.Plugin.Model
                 }
                 catch (IndexOutOfRangeException p)
                 {
-                    Log.WriteLog("SPDC810GetFirmwareVersion " + p.Message + "");
+                    Log.WriteLog("SPDC810GetFirmwareVersion " + p.Message);
                 }
             }
             return err;
@@ -582,7 +580,7 @@ namespace Thorlabs.Device.Plugin.Model
             }
             catch (Exception e)
             {
-                Log.WriteLog("Unable to open " + comPort.PortName + ": " + e.Message + "");
+                Log.WriteLog("Unable to open " + comPort.PortName + ": " + e.Message);
                 return -1;
             }
             return 1;
@@ -595,7 +593,7 @@ namespace Thorlabs.Device.Plugin.Model
             }
             catch
             {
-                Log.WriteLog(string.Format("ERROR in Closing {0} -- UnKnown ERROR,port", 0) + "");
+                Log.WriteLog(string.Format("ERROR in Closing {0} -- UnKnown ERROR,port", 0));
             }
             return 1;
         }
@@ -636,7 +634,7 @@ namespace Thorlabs.Device.Plugin.Model
                     }
 
                     if (comPort.IsOpen)
-                        comPort.WriteLine("idn?" + "\r\n");
+                        comPort.WriteLine("idn?\r\n");
 
                     data = SPDC810CommandProvider.ReadIdentifyReply(comPort, comPort.ReadTimeout);
                     if (data.Contains("iBEAM-SMART"))
@@ -703,7 +701,7 @@ namespace Thorlabs.Device.Plugin.Model
                 }
                 catch (IndexOutOfRangeException p)
                 {
-                    Log.WriteLog("SPDC810GetSerialNumber " + p.Message + "");
+                    Log.WriteLog("SPDC810GetSerialNumber " + p.Message);
                 }
             }
             return err;
@@ -721,7 +719,7 @@ namespace Thorlabs.Device.Plugin.Model
                 }
                 catch (IndexOutOfRangeException p)
                 {
-                    Log.WriteLog("SPDC810GetID " + p.Message + "");
+                    Log.WriteLog("SPDC810GetID " + p.Message);
                 }
             }
             return err;
