@@ -54,10 +54,10 @@ namespace Thorlabs.Device.Plugin.Model
             {
                 value = Convert.ToDouble(data[0], CultureInfo.InvariantCulture);
             }
-            catch (FormatException p)
+            catch (FormatException e)
             {
                 Log.WriteLog("String to Number " + response + data[0]);
-                Log.WriteLog(p.Message);
+                Log.WriteLog(e.Message);
             }
             return rslt;
         }
@@ -81,9 +81,9 @@ namespace Thorlabs.Device.Plugin.Model
                 // the device gets an extra line terminator.
                 comPort.WriteLine(command);
             }
-            catch (Exception p)
+            catch (Exception e)
             {
-                Log.WriteLog("Error writing to port " + comPort.PortName + ": " + p.Message);
+                Log.WriteLog("Error writing to port " + comPort.PortName + ": " + e.Message);
                 return -1;
             }
 
@@ -114,9 +114,9 @@ namespace Thorlabs.Device.Plugin.Model
                 // never runs.
                 comPort.WriteLine("\n");
             }
-            catch (Exception p)
+            catch (Exception e)
             {
-                Log.WriteLog("Error writing to port " + comPort.PortName + ": " + p.Message);
+                Log.WriteLog("Error writing to port " + comPort.PortName + ": " + e.Message);
                 return -1;
             }
             while (watch.ElapsedMilliseconds < timeout)
@@ -383,9 +383,9 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (IndexOutOfRangeException p)
+                catch (IndexOutOfRangeException e)
                 {
-                    Log.WriteLog("SPDC810GetStatusSupply " + p.Message);
+                    Log.WriteLog("SPDC810GetStatusSupply " + e.Message);
                 }
             }
             return err;
@@ -401,9 +401,9 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (IndexOutOfRangeException p)
+                catch (IndexOutOfRangeException e)
                 {
-                    Log.WriteLog("SPDC810GetStatusLaser " + p.Message);
+                    Log.WriteLog("SPDC810GetStatusLaser " + e.Message);
                 }
             }
             return err;
@@ -419,9 +419,9 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (IndexOutOfRangeException p)
+                catch (IndexOutOfRangeException e)
                 {
-                    Log.WriteLog("SPDC810GetStatusChannel" + p.Message);
+                    Log.WriteLog("SPDC810GetStatusChannel" + e.Message);
                 }
             }
             return err;
@@ -438,9 +438,9 @@ namespace Thorlabs.Device.Plugin.Model
                     // Sets "PASS" whenever any reply line arrives. The reply text is not examined.
                     value = "PASS";
                 }
-                catch (FormatException p)
+                catch (FormatException e)
                 {
-                    Log.WriteLog("SPDC810GetStatus " + p.Message);
+                    Log.WriteLog("SPDC810GetStatus " + e.Message);
                 }
             }
             return err;
@@ -456,9 +456,9 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (IndexOutOfRangeException p)
+                catch (IndexOutOfRangeException e)
                 {
-                    Log.WriteLog("SPDC810GetStatusDisplay " + p.Message);
+                    Log.WriteLog("SPDC810GetStatusDisplay " + e.Message);
                 }
             }
             return err;
@@ -535,9 +535,9 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (IndexOutOfRangeException p)
+                catch (IndexOutOfRangeException e)
                 {
-                    Log.WriteLog("SPDC810GetError " + p.Message);
+                    Log.WriteLog("SPDC810GetError " + e.Message);
                 }
             }
             return err;
@@ -559,9 +559,9 @@ namespace Thorlabs.Device.Plugin.Model
                     string[] ctstrings = value.Split(new char[] { ',' });
                     value = ctstrings[4];
                 }
-                catch (IndexOutOfRangeException p)
+                catch (IndexOutOfRangeException e)
                 {
-                    Log.WriteLog("SPDC810GetFirmwareVersion " + p.Message);
+                    Log.WriteLog("SPDC810GetFirmwareVersion " + e.Message);
                 }
             }
             return err;
@@ -699,9 +699,9 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (IndexOutOfRangeException p)
+                catch (IndexOutOfRangeException e)
                 {
-                    Log.WriteLog("SPDC810GetSerialNumber " + p.Message);
+                    Log.WriteLog("SPDC810GetSerialNumber " + e.Message);
                 }
             }
             return err;
@@ -717,9 +717,9 @@ namespace Thorlabs.Device.Plugin.Model
                 {
                     value = data[1];
                 }
-                catch (IndexOutOfRangeException p)
+                catch (IndexOutOfRangeException e)
                 {
-                    Log.WriteLog("SPDC810GetID " + p.Message);
+                    Log.WriteLog("SPDC810GetID " + e.Message);
                 }
             }
             return err;
