@@ -606,13 +606,13 @@ namespace Thorlabs.Device.Plugin.Model
         public static int SPDC810List(byte[] b)
         {
             string data = "";
-            string[] cf1 = { "-SMART-" };
+            string[] ibeam = { "-SMART-" };
             string[] seps = { "," };
             int device_num = 0;
             comPort.BaudRate = 115200;
             comPort.ReadTimeout = 3500;
 
-            String[] ports = System.IO.Ports.SerialPort.GetPortNames();
+            String[] ports = SerialPort.GetPortNames();
             string all_device = string.Empty;
             if (ports != null)
             {
@@ -640,11 +640,11 @@ namespace Thorlabs.Device.Plugin.Model
                     if (data.Contains("iBEAM-SMART"))
                     {
                         // Drops the last 7 characters and splits on "-SMART-". t[1] must exist.
-                        string[] t = data.Remove(data.Length - 7).Split(cf1, StringSplitOptions.RemoveEmptyEntries);
+                        string[] t = data.Remove(data.Length - 7).Split(ibeam, StringSplitOptions.RemoveEmptyEntries);
                         device_num++;
                         all_device = all_device + string.Format("SN{0},{0}&SPDC810&SPDC810&Thorlabs&{1}&COM,", t[1], port);
                         var temp = System.Text.Encoding.Default.GetBytes(all_device);
-                        System.Array.Copy(temp, b, temp.Length);
+                        Array.Copy(temp, b, temp.Length);
                     }
                     if (data.Contains("SPDC810N"))
                     {
@@ -655,7 +655,7 @@ namespace Thorlabs.Device.Plugin.Model
                         // The last SPDC model found sets the global product name that is used when
                         // saving profiles.
                         ThorlabsProduct.ProductName = "SPDC810N";
-                        System.Array.Copy(temp, b, temp.Length);
+                        Array.Copy(temp, b, temp.Length);
                     }
                     if (data.Contains("SPDC1550N"))
                     {
@@ -664,7 +664,7 @@ namespace Thorlabs.Device.Plugin.Model
                         all_device = all_device + string.Format("SN{0},SPDC1550N&Thorlabs&{1},", t[2], port);
                         var temp = System.Text.Encoding.Default.GetBytes(all_device);
                         ThorlabsProduct.ProductName = "SPDC1550N";
-                        System.Array.Copy(temp, b, temp.Length);
+                        Array.Copy(temp, b, temp.Length);
                     }
 
                     comPort.Close();
