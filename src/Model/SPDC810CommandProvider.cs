@@ -67,7 +67,6 @@ namespace Thorlabs.Device.Plugin.Model
             string respond = "";
             // data[0] is read before the loop, so callers must pass a non-empty array.
             string temp = data[0];
-            respond = "";
             if (comPort.IsOpen)
                 comPort.WriteLine(command);
             else
@@ -676,7 +675,7 @@ namespace Thorlabs.Device.Plugin.Model
                 // Returns 1 even when closing fails.
                 Log.WriteLog(string.Format("ERROR in Closing {0} -- UnKnown ERROR,port", 0));
                 return 1;
-            };
+            }
 
             return 1;
         }
