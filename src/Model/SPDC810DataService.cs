@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.Text;
-using System.Windows;
 
 using Thorlabs.PluginInterfaces;
 using Thorlabs.Device.Shared;
