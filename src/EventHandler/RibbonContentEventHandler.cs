@@ -42,12 +42,12 @@ namespace Thorlabs.Device.Plugin.EventHandler
             deviceProfile.ProductName = ThorlabsProduct.ProductName;
             deviceProfile.Parameter1 = 1;
             deviceProfile.Parameter2 = 2;
-            int rlst = SaveProfile(deviceProfile);
-            if (rlst == 0)
+            int result = SaveProfile(deviceProfile);
+            if (result == 0)
             {
                 eventAggregator.GetEvent<UpdateStatusEvent>().Publish(localizationService.GetLocalizationString(PluginLocalziationKey.SaveProfileSucceeded));
             }
-            else if (rlst == 1)
+            else if (result == 1)
             {
                 System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
@@ -106,12 +106,12 @@ namespace Thorlabs.Device.Plugin.EventHandler
         public void OnLoadProfile(string s)
         {
             DeviceProfileModel profile;
-            int rlst = LoadProfile(out profile);
-            if (rlst == 0)
+            int result = LoadProfile(out profile);
+            if (result == 0)
             {
                 eventAggregator.GetEvent<UpdateStatusEvent>().Publish(localizationService.GetLocalizationString(PluginLocalziationKey.LoadProfileSucceeded));
             }
-            else if (rlst == 1)
+            else if (result == 1)
             {
                 System.Windows.Application.Current.Dispatcher.Invoke(() =>
                 {
@@ -205,7 +205,7 @@ namespace Thorlabs.Device.Plugin.EventHandler
             var acRules = dirAC.GetAccessRules(true, true, typeof(SecurityIdentifier)).Cast<FileSystemAccessRule>()
                 .Where(rule => rule.IdentityReference.Equals(identity.User) || identity.Groups.Contains(rule.IdentityReference));
             // A rule counts only if it includes every bit of FileSystemRights.Write.
-            var writeacRules = acRules.Where(rule => ((int)FileSystemRights.Write & (int)rule.FileSystemRights) == (int)FileSystemRights.Write);
+            var writeacRules = acRules.Where(rule => (FileSystemRights.Write & rule.FileSystemRights) == FileSystemRights.Write);
 
             foreach (FileSystemAccessRule rule in writeacRules)
             {
@@ -223,21 +223,21 @@ namespace Thorlabs.Device.Plugin.EventHandler
         }
         private void SetCurrentDirectory(string currentDirectory)
         {
-            Configuration cfa = ThorlabsProduct.PersonalizationConfig;
-            if (cfa.AppSettings.Settings.AllKeys.Contains("currentDirectory"))
+            Configuration config = ThorlabsProduct.PersonalizationConfig;
+            if (config.AppSettings.Settings.AllKeys.Contains("currentDirectory"))
             {
-                cfa.AppSettings.Settings["currentDirectory"].Value = currentDirectory;
+                config.AppSettings.Settings["currentDirectory"].Value = currentDirectory;
             }
             else 
             {
-                cfa.AppSettings.Settings.Add("currentDirectory", currentDirectory);
+                config.AppSettings.Settings.Add("currentDirectory", currentDirectory);
             }
 
             try
             {
                 // Save errors are swallowed, so the folder is not remembered but the profile
                 // operation still reports success.
-                cfa.Save(ConfigurationSaveMode.Modified);
+                config.Save(ConfigurationSaveMode.Modified);
             }
             catch (Exception)
             {
