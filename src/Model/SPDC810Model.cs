@@ -425,9 +425,9 @@ namespace Thorlabs.Device.Plugin.Model
         /// </summary>
         public void GetDisplayMode()
         {
-            string dispalyMode = "";
-            _dataService.GetDisplayMode(ref dispalyMode);
-            DisplayMode = dispalyMode;
+            string displayMode = "";
+            _dataService.GetDisplayMode(ref displayMode);
+            DisplayMode = displayMode;
         }
 
         /// <summary>
