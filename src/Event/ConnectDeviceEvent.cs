@@ -6,5 +6,5 @@ namespace Thorlabs.Device.Plugin.Event
     /// <summary>
     /// Carries the detail of the device to connect.
     /// </summary>
-    public class ConnectDeviceEvent : PubSubEvent<Shared.Common.DeviceDetail> { }
+    public class ConnectDeviceEvent : PubSubEvent<DeviceDetail> { }
 }
