@@ -216,16 +216,14 @@ namespace Thorlabs.Device.Plugin.Model
         {
             string[] data = new string[] { "" };
             const string reset = "reset ch 1\r\n";
-            int err = WriteWithResponse(reset, ref data, 100);
-            return err;
+            return WriteWithResponse(reset, ref data, 100);
         }
 
         private static int SPDC810StatusUpTime()
         {
             string[] data = new string[] { "" };
             const string status = "sta up\r\n";
-            int err = WriteWithResponse(status, ref data, 100);
-            return err;
+            return WriteWithResponse(status, ref data, 100);
         }
         private static int SPDC810ShowCurrent(ref double value)
         {
@@ -301,15 +299,13 @@ namespace Thorlabs.Device.Plugin.Model
         {
             string[] data = new string[] { "" };
             const string talk = "talk usual\r\n";
-            int err = WriteWithResponse(talk, ref data, 100);
-            return err;
+            return WriteWithResponse(talk, ref data, 100);
         }
         public static int SPDC810SetEhcoOn()
         {
             string[] data = new string[] { "" };
             const string echo = "ehco on\r\n";
-            int err = WriteWithResponse(echo, ref data, 100);
-            return err;
+            return WriteWithResponse(echo, ref data, 100);
         }
         /// <summary>
         /// Polls current, diode temperature, crystal temperature, pump power, laser status and
@@ -467,46 +463,40 @@ namespace Thorlabs.Device.Plugin.Model
         {
             string[] data = new string[] { "" };
             const string cmd = "de\r\n";
-            int err = WriteWithResponse(cmd, ref data, 100);
-            return err;
+            return WriteWithResponse(cmd, ref data, 100);
         }
         public static int SPDC810NTurnDisplayOff()
         {
             string[] data = new string[] { "" };
             const string cmd = "dd\r\n";
-            int err = WriteWithResponse(cmd, ref data, 100);
-            return err;
+            return WriteWithResponse(cmd, ref data, 100);
         }
         public static int SPDC810TurnLaserOn()
         {
             string[] data = new string[] { "" };
             const string cmd = "le\r\n";
             Log.WriteLog("Laser ON  time: ");
-            int err = WriteWithResponse(cmd, ref data, 100);
-            return err;
+            return WriteWithResponse(cmd, ref data, 100);
         }
         public static int SPDC810TurnLaserOff()
         {
             string[] data = new string[] { "" };
             const string cmd = "ld\r\n";
             Log.WriteLog("Laser OFF time: ");
-            int err = WriteWithResponse(cmd, ref data, 100);
-            return err;
+            return WriteWithResponse(cmd, ref data, 100);
         }
         public static int SPDC810EnableChannel(int channel)
         {
             string[] data = new string[] { "" };
             // Builds the command with a trailing space before CRLF, for example "en 1 \r\n".
             string cmd = "en " + channel + " \r\n";
-            int err = WriteWithResponse(cmd, ref data, 100);
-            return err;
+            return WriteWithResponse(cmd, ref data, 100);
         }
         public static int SPDC810DisableChannel(int channel)
         {
             string[] data = new string[] { "" };
             string cmd = "di " + channel + " \r\n";
-            int err = WriteWithResponse(cmd, ref data, 100);
-            return err;
+            return WriteWithResponse(cmd, ref data, 100);
         }
         public static int SPDC810SetPumpPower(double power)
         {
@@ -514,15 +504,13 @@ namespace Thorlabs.Device.Plugin.Model
             // The double is formatted with a decimal point, for example "sloc 2.5", whatever the
             // machine's culture.
             string cmd = "sloc " + power.ToString(CultureInfo.InvariantCulture) + "\r\n";
-            int err = WriteWithResponse(cmd, ref data, 100);
-            return err;
+            return WriteWithResponse(cmd, ref data, 100);
         }
         public static int SPDC810SetCrystalTemp(double temperature)
         {
             string[] data = new string[] { "" };
             string cmd = "scot " + temperature.ToString(CultureInfo.InvariantCulture) + "\r\n";
-            int err = WriteWithResponse(cmd, ref data, 100);
-            return err;
+            return WriteWithResponse(cmd, ref data, 100);
         }
         public static int SPDC810GetError(ref string value)
         {
